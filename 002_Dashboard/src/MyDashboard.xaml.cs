@@ -63,7 +63,6 @@ namespace Dashboard
             InitializeComponent();
             titleBar.MouseLeftButtonDown += (o, e) => DragMove();
             LoadMasters();
-            Loaded += Window1_Loaded;
         }
 
         private void Window1_Loaded(object sender, RoutedEventArgs e)
@@ -1235,8 +1234,8 @@ namespace Dashboard
                     OldPwdConfirmed = false;
                     LoadDefaults();
                 }
-                // The backup runs even when the settings save failed. A failed backup shows
-                // ActionMsg, which only TakeDBBackup's exception path updates.
+                // The backup runs even when the settings save failed. A failed backup shows its
+                // cause, which TakeDBBackup takes from MyDashboardM.ActionMsg.
                 if (chkDBBackup.IsChecked.ToBool() && TakeDBBackup())
                 {
                     ShowMsgInTaskBar("Database backup taken successfully.");
@@ -1246,7 +1245,7 @@ namespace Dashboard
                     // box is unticked in code.
                     chkDBBackup_Click(new object(), new RoutedEventArgs());
                 }
-                else
+                else if (chkDBBackup.IsChecked.ToBool())
                 {
                     ShowMsgInTaskBar(ActionMsg);
                 }
@@ -1294,6 +1293,10 @@ namespace Dashboard
                 if (_myDashboardM.DBBackup(txtBackupPath.Text))
                 {
                     boolBackupStatus = true;
+                }
+                else
+                {
+                    ActionMsg = _myDashboardM.ActionMsg;
                 }
             }
             catch (Exception exception)

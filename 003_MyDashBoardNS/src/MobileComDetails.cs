@@ -32,7 +32,8 @@ namespace MyDashBoardNS
                 sb.Append(" values ( 'Device Address', " + obj.DeviceAddress.ToSQLString() + " ) ");
 
                 DAC _dc = new DAC();
-                if (_dc.Save(sb))
+                isSuccess = _dc.Save(sb);
+                if (isSuccess)
                 {
                     ActionMsg = "Device Details saved.";
                 }
