@@ -106,13 +106,14 @@ namespace Dashboard.Tests
         [Fact]
         public void SmartLibrary_SavesSearchesAndKeepsPrivateContentEncrypted()
         {
-            SaveLibrary("recipe pancakes", "Flour, eggs and milk", false);
+            string recipe = "Flour, eggs and milk" + new string('.', 9000);
+            SaveLibrary("recipe pancakes", recipe, false);
             SaveLibrary("bank pin", "4321", true);
             var model = new SmartLibraryM();
 
             Assert.True(model.GetLibraryList(new SmartLibrary { Keywords = "pancakes" }));
             Assert.Equal(1, model.dvData.Count);
-            Assert.Equal("Flour, eggs and milk", model.dvData[0]["Content"]);
+            Assert.Equal(recipe, model.dvData[0]["Content"]);
 
             Assert.True(model.GetLibraryList(new SmartLibrary()));
             model.dvData.RowFilter = "IsPrivate=1";
