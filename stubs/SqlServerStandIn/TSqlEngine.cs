@@ -143,30 +143,28 @@ namespace SqlServerStandIn
             return result;
         }
 
-        public static List<List<string>> Statements(List<string> tokens, ref int i, bool single)
+        public static List<string> NextStatement(List<string> tokens, ref int i)
         {
-            var statements = new List<List<string>>();
-            while (i < tokens.Count && !(single && statements.Count == 1))
+            while (i < tokens.Count && tokens[i] == ";")
             {
-                if (tokens[i] == ";")
-                {
-                    i++;
-                    continue;
-                }
-                var statement = new List<string> { tokens[i++] };
-                for (int depth = 0; i < tokens.Count && tokens[i] != ";"; i++)
-                {
-                    string token = tokens[i];
-                    if (depth == 0 && StatementStarts.Any(s => Is(token, s)) && !Is(statement[0], "BACKUP"))
-                    {
-                        break;
-                    }
-                    depth += tokens[i] == "(" ? 1 : tokens[i] == ")" ? -1 : 0;
-                    statement.Add(tokens[i]);
-                }
-                statements.Add(statement);
+                i++;
             }
-            return statements;
+            if (i == tokens.Count)
+            {
+                return null;
+            }
+            var statement = new List<string> { tokens[i++] };
+            for (int depth = 0; i < tokens.Count && tokens[i] != ";"; i++)
+            {
+                string token = tokens[i];
+                if (depth == 0 && StatementStarts.Any(s => Is(token, s)) && !Is(statement[0], "BACKUP"))
+                {
+                    break;
+                }
+                depth += token == "(" ? 1 : token == ")" ? -1 : 0;
+                statement.Add(token);
+            }
+            return statement;
         }
     }
 
@@ -229,7 +227,7 @@ namespace SqlServerStandIn
                 }
                 else
                 {
-                    TSqlEngine.Statements(tokens, ref i, true);
+                    TSqlEngine.NextStatement(tokens, ref i);
                 }
                 if (i < tokens.Count && TSqlEngine.Is(tokens[i], "ELSE"))
                 {
@@ -240,17 +238,16 @@ namespace SqlServerStandIn
                     }
                     else
                     {
-                        TSqlEngine.Statements(tokens, ref i, true);
+                        TSqlEngine.NextStatement(tokens, ref i);
                     }
                 }
                 return answered;
             }
-            List<List<string>> statements = TSqlEngine.Statements(tokens, ref i, true);
-            if (statements.Count == 0)
+            List<string> statement = TSqlEngine.NextStatement(tokens, ref i);
+            if (statement == null)
             {
                 return false;
             }
-            List<string> statement = statements[0];
             if (TSqlEngine.Is(statement[0], "BACKUP"))
             {
                 Backup(statement);
