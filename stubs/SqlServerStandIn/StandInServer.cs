@@ -187,6 +187,7 @@ namespace SqlServerStandIn
 
     public sealed class TdsWriter
     {
+        private const string ServerName = "SqlServerStandIn";
         private static readonly DateTime Epoch = new DateTime(1900, 1, 1);
         private readonly MemoryStream buffer = new MemoryStream();
         private readonly BinaryWriter writer;
@@ -219,11 +220,10 @@ namespace SqlServerStandIn
 
         public void LoginAck()
         {
-            const string program = "SqlServerStandIn";
             writer.Write((byte)0xAD);
-            writer.Write((ushort)(1 + 4 + 1 + 2 * program.Length + 4));
+            writer.Write((ushort)(1 + 4 + 1 + 2 * ServerName.Length + 4));
             Bytes(0x01, 0x74, 0x00, 0x00, 0x04);
-            BVarChar(program);
+            BVarChar(ServerName);
             Bytes(0x0F, 0x00, 0x07, 0xD0);
         }
 
@@ -238,14 +238,13 @@ namespace SqlServerStandIn
 
         public void Error(string message)
         {
-            const string server = "SqlServerStandIn";
             writer.Write((byte)0xAA);
-            writer.Write((ushort)(4 + 1 + 1 + 2 + 2 * message.Length + 1 + 2 * server.Length + 1 + 4));
+            writer.Write((ushort)(4 + 1 + 1 + 2 + 2 * message.Length + 1 + 2 * ServerName.Length + 1 + 4));
             writer.Write(50000);
             Bytes(0x01, 16);
             writer.Write((ushort)message.Length);
             writer.Write(Encoding.Unicode.GetBytes(message));
-            BVarChar(server);
+            BVarChar(ServerName);
             Bytes(0x00);
             writer.Write(1);
             Done(0x02, 0, 0);

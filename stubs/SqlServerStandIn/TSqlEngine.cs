@@ -211,35 +211,15 @@ namespace SqlServerStandIn
             if (TSqlEngine.Is(tokens[i], "IF"))
             {
                 bool negate = TSqlEngine.Is(tokens[i + 1], "NOT");
-                int start = i + (negate ? 2 : 1), depth = 0;
-                i = start + 1;
-                do
-                {
-                    depth += tokens[i] == "(" ? 1 : tokens[i] == ")" ? -1 : 0;
-                    i++;
-                }
-                while (depth > 0);
-                bool condition = Convert.ToInt64(Scalar("SELECT " + string.Join(" ", tokens.Skip(start).Take(i - start)))) != 0;
-                bool answered = false;
-                if (condition != negate)
-                {
-                    answered = Run(tokens, ref i, reply);
-                }
-                else
-                {
-                    TSqlEngine.NextStatement(tokens, ref i);
-                }
+                i += negate ? 2 : 1;
+                var condition = new List<string> { "SELECT" };
+                condition.AddRange(TSqlEngine.NextStatement(tokens, ref i));
+                bool holds = Convert.ToInt64(Scalar(condition)) != 0 != negate;
+                bool answered = Branch(tokens, ref i, reply, holds);
                 if (i < tokens.Count && TSqlEngine.Is(tokens[i], "ELSE"))
                 {
                     i++;
-                    if (condition == negate)
-                    {
-                        answered = Run(tokens, ref i, reply);
-                    }
-                    else
-                    {
-                        TSqlEngine.NextStatement(tokens, ref i);
-                    }
+                    answered |= Branch(tokens, ref i, reply, !holds);
                 }
                 return answered;
             }
@@ -264,11 +244,21 @@ namespace SqlServerStandIn
             return true;
         }
 
-        private object Scalar(string sql)
+        private bool Branch(List<string> tokens, ref int i, TdsWriter reply, bool taken)
+        {
+            if (taken)
+            {
+                return Run(tokens, ref i, reply);
+            }
+            TSqlEngine.NextStatement(tokens, ref i);
+            return false;
+        }
+
+        private object Scalar(List<string> tokens)
         {
             using (var command = new SqliteCommand(null, connection))
             {
-                command.CommandText = string.Join(" ", engine.Rewrite(TSqlEngine.Tokenize(sql), command.Parameters));
+                command.CommandText = string.Join(" ", engine.Rewrite(tokens, command.Parameters));
                 return command.ExecuteScalar();
             }
         }
