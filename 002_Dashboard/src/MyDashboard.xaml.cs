@@ -986,7 +986,6 @@ namespace Dashboard
                 if (chkIsPrivate.IsChecked == true && !UserInfo.IsUserAuthenticated)
                 {
                     MessageBox.Show("You are not authorized to save this as private content.");
-                    // The handler does nothing in its current form.
                     btnLock_Click(new object(), new RoutedEventArgs());
                     return;
                 }
@@ -1042,6 +1041,7 @@ namespace Dashboard
 
         private void btnLock_Click(object sender, RoutedEventArgs e)
         {
+            showPwdWindow("");
         }
 
         private void showPwdWindow(string param)
