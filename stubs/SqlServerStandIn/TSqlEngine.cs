@@ -47,6 +47,7 @@ namespace SqlServerStandIn
                     {
                         string ddl = Regex.Replace(string.Join(" ", tokens), @"\bint\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s+PRIMARY\s+KEY",
                             "INTEGER PRIMARY KEY AUTOINCREMENT", RegexOptions.IgnoreCase);
+                        ddl = Regex.Replace(ddl, @"([\w\[\]]+)\s+datetime\b", "$1 datetime CHECK ($1 IS NULL OR datetime($1) IS NOT NULL)", RegexOptions.IgnoreCase);
                         session.NonQuery(Regex.Replace(ddl, @"\(\s*max\s*\)", "", RegexOptions.IgnoreCase));
                     }
                 }

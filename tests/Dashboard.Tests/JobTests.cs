@@ -59,6 +59,11 @@ namespace Dashboard.Tests
             Assert.Equal("Write final report", edited[0]["TaskInfo"]);
             Assert.Equal("completed", edited[0]["Status"]);
             Assert.Equal(1, Tasks(new MyDashboard { Today = Day }).Count);
+
+            var model = new MyDashboardM();
+            Assert.False(model.SaveTaskBoardDetails(new MyDashboard { Today = Day, FromTime = "soon", ToTime = "", TaskBoardInfo = "Later", Status = "Pending" }));
+            Assert.NotEqual("", model.ActionMsg);
+            Assert.Equal(1, Tasks(new MyDashboard { Today = Day }).Count);
         }
 
         [Fact]
