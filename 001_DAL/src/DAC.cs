@@ -78,6 +78,10 @@ namespace DAL
             {
                 
                 SqlCommand cmd = new SqlCommand(SQL, _dbConnection);
+                if (_dbConnection != null && ConnectionState.Closed == _dbConnection.State)
+                {
+                    _dbConnection.Open();
+                }
 
                 cmd.ExecuteNonQuery();
 
@@ -91,8 +95,8 @@ namespace DAL
             }
             finally
             {
-                // Save always closes the connection, whether the statement succeeded or not, so a
-                // later Save or Select on this instance runs against a closed connection.
+                // Save always closes the connection, whether the statement succeeded or not; a
+                // later Save or Select on this instance opens it again.
                 if (_dbConnection != null && ConnectionState.Open == _dbConnection.State)
                 {                  
                     _dbConnection.Close();
@@ -114,14 +118,16 @@ namespace DAL
             {
                
                 SqlCommand cmd = new SqlCommand(SQL, _dbConnection);
+                if (_dbConnection != null && ConnectionState.Closed == _dbConnection.State)
+                {
+                    _dbConnection.Open();
+                }
 
                 // The statement is executed here once and then again by Fill below, so any side
                 // effects it has happen twice.
                 cmd.ExecuteNonQuery();
 
                 SqlDataAdapter DataAdapter = new SqlDataAdapter(cmd);
-                // Fill opens the connection if it is closed and restores it afterwards; Select
-                // leaves an already open connection open, unlike Save.
                 DataAdapter.Fill(DataSetethod, "SUBROOT");
                 // Only the first result table is exposed; dvData keeps its previous view when the
                 // query fails.
@@ -132,6 +138,13 @@ namespace DAL
             {
                 ErrorMsg = ex.ToString();
                 Logger.Log(ErrorMsg);
+            }
+            finally
+            {
+                if (_dbConnection != null && ConnectionState.Open == _dbConnection.State)
+                {
+                    _dbConnection.Close();
+                }
             }
             return savestatus;
         }

@@ -274,6 +274,7 @@ namespace MyDashBoardNS
                 if (_dc._dbConnection != null && _dc._dbConnection.State == System.Data.ConnectionState.Open)
                 {
                     isSuccess = true;
+                    _dc._dbConnection.Close();
                 }
             }
             catch (Exception ex)

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using DAL;
 using Extensions;
 using MyDashBoardNS;
@@ -63,7 +64,9 @@ namespace Dashboard.Tests
         public void Select_OfBadSqlFailsAndKeepsTheLastView()
         {
             var dac = new DAC();
-            Assert.True(dac.Select("select [Column],[Value] from Settings"));
+            Assert.True(dac.Save("insert into Settings([Column],[Value]) values ('YourName','Asha')"), dac.ErrorMsg);
+            Assert.True(dac.Select("select [Column],[Value] from Settings"), dac.ErrorMsg);
+            Assert.Equal(ConnectionState.Closed, dac._dbConnection.State);
             var view = dac.dvData;
 
             Assert.False(dac.Select("select * from NoSuchTable"));
