@@ -26,6 +26,7 @@ namespace MyDashBoardNS
             try
             {
                 StringBuilder sb = new StringBuilder();
+                sb.Append(" delete from settings where [column] in ('Device Name','Device Address') ");
                 sb.Append(" insert into settings ([column],[value]) ");
                 sb.Append(" values ( 'Device Name', " + obj.DeviceName.ToSQLString() + " ) ");
                 sb.Append(" insert into settings ([column],[value]) ");

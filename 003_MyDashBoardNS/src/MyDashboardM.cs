@@ -100,7 +100,7 @@ namespace MyDashBoardNS
 
                 if (obj.Today != DateTime.MinValue)
                 {
-                    sb.Append(" and datediff(dd,TaskFromDate, '" + obj.Today.Date + "')=0 ");
+                    sb.Append(" and datediff(dd,TaskFromDate, '" + obj.Today.Date.ToString("s") + "')=0 ");
                 }
 
                 if (obj.TaskBoardEntryId > 0)
@@ -112,16 +112,16 @@ namespace MyDashBoardNS
                 {
                     if (obj.EndTime.HasValue && obj.EndTime.ToDateTime() != DateTime.MinValue)
                     {
-                        sb.Append(" and TaskFromDate between '" + obj.StartTime + "' and  '" + obj.EndTime.ToDateTime().AddDays(1).AddSeconds(-1) + "' ");
+                        sb.Append(" and TaskFromDate between '" + obj.StartTime.ToDateTime().ToString("s") + "' and  '" + obj.EndTime.ToDateTime().AddDays(1).AddSeconds(-1).ToString("s") + "' ");
                     }
                     else
                     {
-                        sb.Append(" and TaskFromDate>= '" + obj.StartTime + "'");
+                        sb.Append(" and TaskFromDate>= '" + obj.StartTime.ToDateTime().ToString("s") + "'");
                     }
                 }
                 else if (obj.EndTime.HasValue && obj.EndTime.ToDateTime() != DateTime.MinValue)
                 {
-                    sb.Append(" and TaskToDate <='" + obj.EndTime.ToDateTime().AddDays(1).AddSeconds(-1) + "' ");
+                    sb.Append(" and TaskToDate <='" + obj.EndTime.ToDateTime().AddDays(1).AddSeconds(-1).ToString("s") + "' ");
                 }
 
                 if (obj.SearchText.IsNotNullAndEmpty())
@@ -160,7 +160,7 @@ namespace MyDashBoardNS
                 sb.Append(" if exists( select [column] from Settings where [column]='YourEmail') update Settings set [Value]= "
                     + obj.YourEmail.ToSQLString() + "  where [Column]='YourEmail'  else insert into Settings([Column],[Value]) values ('YourEmail'," + obj.YourEmail.ToSQLString() + ") ");
                 sb.Append(" if exists( select [column] from Settings where [column]='Password') update Settings set [Value]= "
-                    + obj.NewPassword.ToSQLString() + "  where [Column]='Password'  else insert into Settings([Column],[Value]) values ('Password'," + obj.NewPassword.ToSQLString() + ") ");
+                    + obj.NewPassword.Encrypt().ToSQLString() + "  where [Column]='Password'  else insert into Settings([Column],[Value]) values ('Password'," + obj.NewPassword.Encrypt().ToSQLString() + ") ");
 
                 DAC _dc = new DAC();
                 isSuccess = _dc.Save(sb.ToString());
@@ -207,14 +207,14 @@ namespace MyDashBoardNS
                 if (obj.RecordId == 0)
                 {
                     sb.Append("INSERT INTO Reminders ([Subject] ,[StartDate] ,[EndDate] ,[Status] ,[Priority] ,[Active] ,[ReminderType]) "
-                     + " VALUES (" + obj.Subject.ToSQLString() + ",'" + obj.StartDate.ToString() + "','"
-                     + obj.EndDate.ToString() + "'," + obj.Status.ToSQLString() + ", " + obj.Priority.ToSQLString() + ",1,"
+                     + " VALUES (" + obj.Subject.ToSQLString() + ",'" + obj.StartDate.ToString("s") + "','"
+                     + obj.EndDate.ToString("s") + "'," + obj.Status.ToSQLString() + ", " + obj.Priority.ToSQLString() + ",1,"
                      + obj.ReminderType.ToSQLString() + ") ");
                 }
                 else
                 {
-                    sb.Append(" UPDATE Reminders set [Subject]=" + obj.Subject.ToSQLString() + " ,[StartDate]='" + obj.StartDate.ToString() + "' "
-                        + ",[EndDate] ='" + obj.EndDate.ToString() + "',"
+                    sb.Append(" UPDATE Reminders set [Subject]=" + obj.Subject.ToSQLString() + " ,[StartDate]='" + obj.StartDate.ToString("s") + "' "
+                        + ",[EndDate] ='" + obj.EndDate.ToString("s") + "',"
                     + "[Status]=" + obj.Status.ToSQLString() + " ,[Priority] =" + obj.Priority.ToSQLString()
                     + ",[Active] = " + (obj.Active ? "1" : "0") + ",[ReminderType]=" + obj.ReminderType.ToSQLString() + "");
                     sb.Append(" where [ID]= " + obj.RecordId);
@@ -293,7 +293,7 @@ namespace MyDashBoardNS
             {
                 DBPath = DBPath.TrimEnd('\\').Replace("'", "''");
                 sb.Append("BACKUP DATABASE [" + DatabaseName + "] " +
-      "TO  DISK = '" + DBPath + "\\TaskDashBoardDBB_" + System.DateTime.Now.ToString("ddMMMyyyy_hhmm") +
+      "TO  DISK = '" + DBPath + "\\TaskDashBoardDBB_" + System.DateTime.Now.ToString("ddMMMyyyy_HHmm") +
        ".bak' WITH "
       + " INIT , "
        + " NOUNLOAD , "

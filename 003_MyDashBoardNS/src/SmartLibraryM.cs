@@ -122,7 +122,7 @@ namespace MyDashBoardNS
                     {
                         if (dvData[0]["value"].IsNotNullAndEmpty())
                         {
-                            if (dvData[0]["value"].IsInArray(obj.NewPassword))
+                            if (dvData[0]["value"].ToStringFromObject().Decrypt().IsInArray(obj.NewPassword))
                             {
                                 success = true;
                             }

@@ -16,7 +16,7 @@ namespace SqlServerStandIn
             @"\s+|--[^\n]*|/\*.*?\*/|N?'(?:[^']|'')*'|\[[^\]]*\]|""[^""]*""|[@#]?[A-Za-z_][\w.@$#]*|\d+(?:\.\d+)?|<>|<=|>=|!=|.",
             RegexOptions.Singleline);
         private static readonly Regex DatePattern = new Regex(
-            @"^\d{1,4}[-/.]\d{1,2}[-/.]\d{1,4}(\s+\d{1,2}:\d{2}(:\d{2}(\.\d+)?)?(\s*[AaPp][Mm])?)?$");
+            @"^\d{1,4}[-/.]\d{1,2}[-/.]\d{1,4}((\s+|T)\d{1,2}:\d{2}(:\d{2}(\.\d+)?)?(\s*[AaPp][Mm])?)?$");
         private static readonly string[] StatementStarts = { "SELECT", "INSERT", "UPDATE", "DELETE", "IF", "ELSE", "BACKUP" };
 
         private readonly string connectionString;
@@ -83,8 +83,7 @@ namespace SqlServerStandIn
         {
             date = DateTime.MinValue;
             return text != null && DatePattern.IsMatch(text.Trim())
-                && (DateTime.TryParse(text, CultureInfo.CurrentCulture, DateTimeStyles.None, out date)
-                    || DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out date));
+                && DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out date);
         }
 
         public static bool Is(string token, string keyword)

@@ -95,6 +95,7 @@ namespace Dashboard.Tests
             Assert.True(model.GetRemindersList());
             Assert.Equal(1, model.dvData.Count);
             Assert.Equal("3", model.dvData[0]["Status"]);
+            Assert.Equal(Day.AddHours(9), model.dvData[0]["StartDate"]);
         }
 
         [Fact]
@@ -106,6 +107,12 @@ namespace Dashboard.Tests
             MobileComDetails device = model.GetDeviceDetails();
             Assert.Equal("Nokia's phone", device.DeviceName);
             Assert.Equal("0012A5B6C7D8", device.DeviceAddress);
+
+            Assert.True(model.SaveDeviceDetails(new MobileComDetails { DeviceName = "Work phone", DeviceAddress = "00AA11BB22CC" }));
+            device = model.GetDeviceDetails();
+            Assert.Equal(2, model.dvData.Count);
+            Assert.Equal("Work phone", device.DeviceName);
+            Assert.Equal("00AA11BB22CC", device.DeviceAddress);
         }
 
         [Fact]
@@ -168,7 +175,9 @@ namespace Dashboard.Tests
             Assert.Equal(3, settings.Count);
             Assert.Equal("Asha K", settings[0]["Value"]);
             Assert.Equal("asha.k@example.com", settings[1]["Value"]);
-            Assert.Equal("secret2", settings[2]["Value"]);
+            Assert.NotEqual("secret2", settings[2]["Value"]);
+            UserInfo.OldPwd = settings[2]["Value"].ToStringFromObject();
+            Assert.Equal("secret2", UserInfo.OldPwd);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.IO;
 using SqlServerStandIn;
 using Xunit;
@@ -12,6 +13,7 @@ namespace Dashboard.Tests
     public abstract class StandInTest : IDisposable
     {
         private readonly StandInServer server;
+        private readonly CultureInfo culture = CultureInfo.CurrentCulture;
         protected readonly string Folder = Directory.CreateTempSubdirectory("dashboard-tests").FullName;
 
         protected StandInTest()
@@ -20,10 +22,12 @@ namespace Dashboard.Tests
             server = new StandInServer(int.Parse(builder.DataSource.Split(',')[1]),
                 Path.Combine(AppContext.BaseDirectory, "MyDashboard.sql"), Path.Combine(Folder, "MyDashboard.db"));
             server.Start();
+            CultureInfo.CurrentCulture = new CultureInfo("en-GB");
         }
 
         public void Dispose()
         {
+            CultureInfo.CurrentCulture = culture;
             SqlConnection.ClearAllPools();
             server.Dispose();
             Directory.Delete(Folder, true);
