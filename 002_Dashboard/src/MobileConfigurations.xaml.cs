@@ -143,7 +143,7 @@ namespace Dashboard
                 }
                 else
                 {
-                    System.Windows.MessageBox.Show("Device " + this.selecteddevice.DeviceName + " is not authenticated or paired.\r\nPlease Pair the device with your system and set as authorized (if any) for further synchronization");
+                    System.Windows.MessageBox.Show("Device " + this.selecteddevice?.DeviceName + " is not authenticated or paired.\r\nPlease Pair the device with your system and set as authorized (if any) for further synchronization");
                 }
             }
             catch (Exception ex)

@@ -332,7 +332,7 @@ namespace Dashboard
 
         private void btnNew_Click(object sender, RoutedEventArgs e)
         {
-            txtFromTime.Text = DateTime.Now.ToString("hh.mm");
+            txtFromTime.Text = DateTime.Now.ToString("HH.mm");
             txtToTime.Text = "";
             txtTaskInfo.Text = "";
             dgTaskBoardList.SelectedItems.Clear();
@@ -345,9 +345,11 @@ namespace Dashboard
             try
             {
                 var drv = (DataRowView)dgTaskBoardList.SelectedItems[0];
-                txtFromTime.Text = drv["TaskFromDate"].ToDateTime().ToString("hh:mm");
+                txtFromTime.Text = drv["TaskFromDate"].ToDateTime().ToString("HH:mm");
                 if (drv["TaskToDate"].IsNotNullAndEmpty())
-                    txtToTime.Text = drv["TaskToDate"].ToDateTime().ToString("hh:mm");
+                    txtToTime.Text = drv["TaskToDate"].ToDateTime().ToString("HH:mm");
+                else
+                    txtToTime.Text = "";
                 txtTaskInfo.Text = drv["TaskInfo"].ToStringFromObject();
                 lstStatus.Text = drv["Status"].ToStringFromObject();
             }
@@ -617,11 +619,11 @@ namespace Dashboard
             if (drv != null)
             {
                 var dr = drv.Row;
-                if (dr["Status"].IsNotNullAndEmpty())
+                if (dr["Status"].IsNotNullAndEmpty() && arylistStatusReminder.ContainsKey(dr["Status"].ToString()))
                 {
                     // Rewrites the stored status code in the row itself with its display label,
-                    // using the keys "0" to "4" set up in LoadMasters. A value that is not one of
-                    // those keys throws KeyNotFoundException here.
+                    // using the keys "0" to "4" set up in LoadMasters. A row loaded again already
+                    // holds its label and is left as it is.
                     dr["Status"] = arylistStatusReminder[dr["Status"].ToString()];
                 }
             }
@@ -893,7 +895,7 @@ namespace Dashboard
                 tabControl1.Height = 310;
                 rteLibrary.Height = 55;
                 var smartLibClose = new DoubleAnimation();
-                smartLibClose.From = 500;
+                smartLibClose.From = 550;
                 smartLibClose.To = 400;
                 smartLibClose.Duration = new Duration(TimeSpan.FromMilliseconds(150));
                 BeginAnimation(HeightProperty, smartLibClose);
@@ -971,10 +973,6 @@ namespace Dashboard
                 {
                     objSmartLib.IsPrivate = true;
                     objSmartLib.Content = objSmartLib.Content.Encrypt();
-                }
-                else
-                {
-                    objSmartLib.Content = objSmartLib.Content.Decrypt();
                 }
                 if (dgSmartLib.SelectedItems.Count > 0)
                 {
@@ -1321,11 +1319,6 @@ namespace Dashboard
 
         private void Window_StateChanged(object sender, EventArgs e)
         {
-            MessageBox.Show(WindowState.ToString());
-            if (WindowState == WindowState.Minimized)
-            {
-                WindowState = WindowState.Maximized;
-            }
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
