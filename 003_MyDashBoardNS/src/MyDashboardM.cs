@@ -159,8 +159,8 @@ namespace MyDashBoardNS
                    );
                 sb.Append(" if exists( select [column] from Settings where [column]='YourEmail') update Settings set [Value]= "
                     + obj.YourEmail.ToSQLString() + "  where [Column]='YourEmail'  else insert into Settings([Column],[Value]) values ('YourEmail'," + obj.YourEmail.ToSQLString() + ") ");
-                sb.Append(" if exists( select [column] from Settings where [column]='Password') update Settings set [Value]= "
-                    + obj.NewPassword.Encrypt().ToSQLString() + "  where [Column]='Password'  else insert into Settings([Column],[Value]) values ('Password'," + obj.NewPassword.Encrypt().ToSQLString() + ") ");
+                sb.Append(" if exists( select [column] from Settings where [column]='Password') update Settings set [Value]= coalesce("
+                    + obj.NewPassword.Encrypt().ToSQLString() + ",[Value])  where [Column]='Password'  else insert into Settings([Column],[Value]) values ('Password'," + obj.NewPassword.Encrypt().ToSQLString() + ") ");
 
                 DAC _dc = new DAC();
                 isSuccess = _dc.Save(sb.ToString());

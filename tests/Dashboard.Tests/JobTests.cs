@@ -167,6 +167,7 @@ namespace Dashboard.Tests
             var model = new MyDashboardM();
             Assert.True(model.SaveSettings(new Settings { YourName = "Asha", YourEmail = "asha@example.com", NewPassword = "secret1" }), model.ActionMsg);
             Assert.True(model.SaveSettings(new Settings { YourName = "Asha K", YourEmail = "asha.k@example.com", NewPassword = "secret2" }), model.ActionMsg);
+            Assert.True(model.SaveSettings(new Settings { YourName = "Asha K", YourEmail = "asha.k@example.com" }), model.ActionMsg);
             new MobileComDetailsM().SaveDeviceDetails(new MobileComDetails { DeviceName = "Phone", DeviceAddress = "001122334455" });
 
             Assert.True(model.GetSettings(new Settings()));
