@@ -111,8 +111,8 @@ namespace DAL
         }
         public bool Select(string SQL)
         {
-            bool savestatus = false;
-            DataSet DataSetethod = new DataSet();
+            bool selectstatus = false;
+            DataSet DataSetResult = new DataSet();
 
             try
             {
@@ -128,11 +128,11 @@ namespace DAL
                 cmd.ExecuteNonQuery();
 
                 SqlDataAdapter DataAdapter = new SqlDataAdapter(cmd);
-                DataAdapter.Fill(DataSetethod, "SUBROOT");
+                DataAdapter.Fill(DataSetResult, "SUBROOT");
                 // Only the first result table is exposed; dvData keeps its previous view when the
                 // query fails.
-                dvData = DataSetethod.Tables[0].DefaultView;
-                savestatus = true;
+                dvData = DataSetResult.Tables[0].DefaultView;
+                selectstatus = true;
             }
             catch (Exception ex)
             {
@@ -146,7 +146,7 @@ namespace DAL
                     _dbConnection.Close();
                 }
             }
-            return savestatus;
+            return selectstatus;
         }
     }
 }

@@ -132,12 +132,12 @@ namespace Dashboard
                 // asking the user to pair it first.
                 if (this.selecteddevice != null && this.selecteddevice.Authenticated)
                 {   //Save the Device
-                    MobileComDetails rdd = new MobileComDetails();
-                    rdd.DeviceAddress = this.selecteddevice.DeviceAddress.ToString();
-                    rdd.DeviceName = this.selecteddevice.DeviceName;
+                    MobileComDetails deviceDetails = new MobileComDetails();
+                    deviceDetails.DeviceAddress = this.selecteddevice.DeviceAddress.ToString();
+                    deviceDetails.DeviceName = this.selecteddevice.DeviceName;
 
                     MobileComDetailsM mcdm = new MobileComDetailsM();
-                    if (mcdm.SaveDeviceDetails(rdd))
+                    if (mcdm.SaveDeviceDetails(deviceDetails))
                     {   //Device details saved
                     }
                 }

@@ -427,36 +427,36 @@ namespace Dashboard
 
         private void GetTaskBoardEntries()
         {
-            var objClientMisPOSM = new MyDashboard();
-            var _objClientMisPOSM = new MyDashboardM();
+            var objMyDashboard = new MyDashboard();
+            var _objMyDashboardM = new MyDashboardM();
 
             // Entries load for the date picked in the Options calendar, or for today if none is
             // picked.
             if (calOptions.SelectedDate != null && calOptions.SelectedDate != DateTime.MinValue)
             {
-                objClientMisPOSM.Today = calOptions.SelectedDate.ToDateTime();
+                objMyDashboard.Today = calOptions.SelectedDate.ToDateTime();
             }
             else
             {
-                objClientMisPOSM.Today = DateTime.Today;
+                objMyDashboard.Today = DateTime.Today;
             }
 
-            if (_objClientMisPOSM.GetTaskBoardEntryList(objClientMisPOSM))
+            if (_objMyDashboardM.GetTaskBoardEntryList(objMyDashboard))
             {
-                dgTaskBoardList.ItemsSource = _objClientMisPOSM.dvData;
+                dgTaskBoardList.ItemsSource = _objMyDashboardM.dvData;
             }
         }
 
-        private void GetTaskBoardEntrieDetails(int TaskBoardEntryId)
+        private void GetTaskBoardEntryDetails(int TaskBoardEntryId)
         {
-            var objClientMisPOSM = new MyDashboard();
-            var _objClientMisPOSM = new MyDashboardM();
+            var objMyDashboard = new MyDashboard();
+            var _objMyDashboardM = new MyDashboardM();
 
-            objClientMisPOSM.TaskBoardEntryId = TaskBoardEntryId;
+            objMyDashboard.TaskBoardEntryId = TaskBoardEntryId;
 
-            if (_objClientMisPOSM.GetTaskBoardEntryList(objClientMisPOSM))
+            if (_objMyDashboardM.GetTaskBoardEntryList(objMyDashboard))
             {
-                var dv = _objClientMisPOSM.dvData;
+                var dv = _objMyDashboardM.dvData;
                 if (dv.Count > 0)
                 {
                     txtFromTime.Text = dv[0]["TaskFromDate"].ToStringFromObject();
@@ -490,21 +490,21 @@ namespace Dashboard
 
         private void GetTaskHistory()
         {
-            var objClientMisPOSM = new MyDashboard();
-            var _objClientMisPOSM = new MyDashboardM();
+            var objMyDashboard = new MyDashboard();
+            var _objMyDashboardM = new MyDashboardM();
 
-            objClientMisPOSM.StartTime = dtpichistoryfrom.SelectedDate;
-            objClientMisPOSM.EndTime = dtpichistoryto.SelectedDate;
-            objClientMisPOSM.SortColumn = "TaskFromDate";
-            objClientMisPOSM.SearchText = txtSearchInTaskHistory.Text;
+            objMyDashboard.StartTime = dtpichistoryfrom.SelectedDate;
+            objMyDashboard.EndTime = dtpichistoryto.SelectedDate;
+            objMyDashboard.SortColumn = "TaskFromDate";
+            objMyDashboard.SearchText = txtSearchInTaskHistory.Text;
             // The "Status" placeholder item means no status filter.
             if (cboStatusHistory.Text.IsNotNullAndEmpty() && cboStatusHistory.Text != "Status")
             {
-                objClientMisPOSM.Status = cboStatusHistory.Text;
+                objMyDashboard.Status = cboStatusHistory.Text;
             }
-            if (_objClientMisPOSM.GetTaskBoardEntryList(objClientMisPOSM))
+            if (_objMyDashboardM.GetTaskBoardEntryList(objMyDashboard))
             {
-                dgHistory.ItemsSource = _objClientMisPOSM.dvData;
+                dgHistory.ItemsSource = _objMyDashboardM.dvData;
             }
         }
 
