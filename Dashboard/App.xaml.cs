@@ -34,7 +34,7 @@ namespace Dashboard
         {
             // The high bit (0x8000 = 32768) of GetAsyncKeyState is set while the key is physically
             // down.
-            return ((Int32)GetAsyncKeyState((int)k) & 32768) != 0;
+            return (GetAsyncKeyState((int)k) & 32768) != 0;
         }
 
         private void KListener_KeyDown(object sender, Keyboard.RawKeyEventArgs args)

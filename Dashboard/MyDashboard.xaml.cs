@@ -218,10 +218,9 @@ namespace Dashboard
 
         private bool Initialisation()
         {
-            var boolInit = false;
             var _objMyDashboardM = new MyDashboardM();
 
-            boolInit = _objMyDashboardM.DBValidation("");
+            var boolInit = _objMyDashboardM.DBValidation("");
             ActionMsg = _objMyDashboardM.ActionMsg;
             return boolInit;
         }
@@ -234,8 +233,7 @@ namespace Dashboard
                 var objMyDashboardM = new MyDashboardM();
                 if (objMyDashboardM.GetSettings(settings))
                 {
-                    var dv = new DataView();
-                    dv = objMyDashboardM.dvData;
+                    var dv = objMyDashboardM.dvData;
                     // Narrows the settings view to the three rows it needs. The values below are
                     // read by position 0, 1 and 2, so they depend on the view's row order. Nothing
                     // is loaded unless all three rows exist.
@@ -306,7 +304,7 @@ namespace Dashboard
 
         public void pastecontent()
         {
-            tabControl1.SelectedItem = (TabItem)tabControl1.FindName("tabSmartLib");
+            tabControl1.SelectedItem = tabControl1.FindName("tabSmartLib");
             ClearLibrary();
 
             var tr = new TextRange(rteLibrary.Document.ContentStart, rteLibrary.Document.ContentEnd);
@@ -1337,7 +1335,7 @@ namespace Dashboard
                 // The last open tab is stored by its control name under HKCU and restored at
                 // startup by GetLastTab.
                 var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\QuaroLin\");
-                var tabName = ((TabItem)tabControl1.SelectedItem).Name.ToString();
+                var tabName = ((TabItem)tabControl1.SelectedItem).Name;
                 key.SetValue("RecentlyOpenedTab", tabName);
                 key.Close();
             }
@@ -1352,7 +1350,7 @@ namespace Dashboard
             try
             {
                 var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\QuaroLin\");
-                var tabName = ((TabItem)tabControl1.SelectedItem).Name.ToString();
+                var tabName = ((TabItem)tabControl1.SelectedItem).Name;
                 returnValue = key.GetValue(Keystring).ToStringFromObject();
                 key.Close();
             }

@@ -36,10 +36,9 @@ namespace Dashboard
                     // With no rows, an empty collection is still assigned and Run still called.
                     if (slm.dvData.Count > 0)
                     {
-                        ElementsCloudItem it = new ElementsCloudItem();
                         for (int i = 0; i < slm.dvData.Count; i++)
                         {
-                            it = new ElementsCloudItem();
+                            ElementsCloudItem it = new ElementsCloudItem();
                             Hyperlink lnk = new Hyperlink();
                             lnk.Inlines.Add(slm.dvData[i]["Data"].ToStringFromObject());
                             // Tag keeps the tag text so the click handler can read the search
