@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Dashboard.Tests
 {
-    public class JobTests : StandInTest
+    public class ModelTests : StandInTest
     {
         private static readonly DateTime Day = new DateTime(2026, 3, 9);
 
